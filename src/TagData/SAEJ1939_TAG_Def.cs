@@ -15,6 +15,42 @@ namespace BradeVel.Drivers.SAEJ1939.TagData
 
         public const int MAX_ARRAY_DIM = 1;
 
+        // Type names of the host's type table
+        public const string strTID_WORD = "WORD";
+        public const string strTID_INT = "INT";
+        public const string strTID_DWORD = "DWORD";
+        public const string strTID_DINT = "DINT";
+        public const string strTID_REAL = "REAL";
+        public const string strTID_BYTE = "BYTE";
+        public const string strTID_SINT = "SINT";
+        public const string strTID_USINT = "USINT";
+        public const string strTID_UINT = "UINT";
+        public const string strTID_UDINT = "UDINT";
+        public const string strTID_TIME = "TIME";
+        public const string strTID_TIME_OF_DAY = "TIME_OF_DAY";
+        public const string strTID_DATE = "DATE";
+        public const string strTID_DATE_AND_TIME = "DATE_AND_TIME";
+        public const string strTID_LREAL = "LREAL";
+        public const string strTID_LINT = "LINT";
+        public const string strTID_ULINT = "ULINT";
+        public const string strTID_LTIME = "LTIME";
+        public const string strTID_LWORD = "LWORD";
+        public const string strTID_STRING = "STRING";
+        public const string strTID_ARRAY = "ARRAY";
+        public const string strTID_STRUCT = "STRUCT";
+        public const string strTID_ENUM = "ENUM";
+        public const string strTID_POINTER = "POINTER";
+        public const string strTID_ALIAS = "ALIAS";
+        public const string strTID_SUBRANGE = "SUBRANGE";
+        public const string strTID_BOOL1 = "BOOL";
+        public const string strTID_BOOL8 = "BOOL8";
+
+        // Scaled data types of ConversionInfo
+        public enum ScaledDataType
+        {
+            REAL = (int)TagDataType.TypeID.Float
+        }
+
         ////// Enumeration Type
         public enum TagNameTypes
         {

@@ -19,6 +19,8 @@ namespace BradeVel.Drivers.SAEJ1939.TagData
         private const int EXTRATAGDATA_PGN_LEN = 16;
         private const int EXTRATAGDATA_SPN_LEN = 32;
 
+        public const BradeVel.BaseClasses.EditDriver.Def.TypeID PGNTagDataTypeID = BradeVel.BaseClasses.EditDriver.Def.TypeID.TID_STRUCT;
+
         #endregion
 
         #region Variables
@@ -324,17 +326,17 @@ namespace BradeVel.Drivers.SAEJ1939.TagData
                     }
 
                     ArrayList AddrList = GetAddressInfoList(AddType, AddrInfoList);
-                    uint Result = AddTagDataType(AddType, AddrList, true);
+                    uint AddResult = AddTagDataType(AddType, AddrList, true);
                     FinishedList.Add(AddType);
 
-                    if (Result == (uint)TagFileResult.TAG_ERROR_SUCCESS)
+                    if (AddResult == (uint)TagFileResult.TAG_ERROR_SUCCESS)
                     {
                         log.AddLogWithResource(BaseTagData.ImportLog.DataKind.DATATYPE, BaseTagData.LogList.LogKind.INFORMATION, AddType.Name, "XML_INFO_IMPORT_SUCCESS");
                         log[BaseTagData.ImportLog.DataKind.DATATYPE].SuccessCount++;
                     }
                     else
                     {
-                        log.AddLog(BaseTagData.ImportLog.DataKind.DATATYPE, BaseTagData.LogList.LogKind.ERROR, AddType.Name, Result);
+                        log.AddLog(BaseTagData.ImportLog.DataKind.DATATYPE, BaseTagData.LogList.LogKind.ERROR, AddType.Name, AddResult);
                         log[BaseTagData.ImportLog.DataKind.DATATYPE].ErrorCount++;
                     }
                 }

@@ -6,7 +6,6 @@ using System;
 
 using BradeVel.BaseClasses.EditDriver.TagData;
 using BradeVel.BaseClasses.EditDriver.Def;
-using BradeVel.Drivers.SAEJ1939.ExportData;
 
 namespace BradeVel.Drivers.SAEJ1939.TagData
 {

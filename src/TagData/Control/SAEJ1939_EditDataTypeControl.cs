@@ -8,7 +8,6 @@ using BradeVel.BaseClasses.EditDriver.TagData;
 using BradeVel.BaseClasses.EditDriver.TagData.Control;
 using BradeVel.BaseClasses.EditDriver.TagData.Form;
 using BradeVel.BaseClasses.EditDriver.TagData.Control.DataTypes;
-using BradeVel.Def.Script;
 using BradeVel.Drivers.SAEJ1939.TagData.Control.DataTypes;
 
 namespace BradeVel.Drivers.SAEJ1939.TagData.Control

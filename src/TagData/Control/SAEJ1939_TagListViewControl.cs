@@ -1,5 +1,4 @@
 using System.Windows.Forms;
-using BradeVel.BaseClasses.EditDriver.Config;
 using BradeVel.BaseClasses.EditDriver.TagData;
 using BradeVel.BaseClasses.EditDriver.TagData.Control;
 using BradeVel.BaseClasses.EditDriver.TagData.Control.VirtualMode;

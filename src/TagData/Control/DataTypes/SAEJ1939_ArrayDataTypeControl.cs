@@ -4,15 +4,14 @@ using System.Windows.Forms;
 
 using BradeVel.BaseClasses.EditDriver;
 using BradeVel.BaseClasses.EditDriver.TagData;
-using BradeVel.BaseClasses.EditDriver.Config;
 using BradeVel.BaseClasses.EditDriver.TagData.Control.DataTypes;
 using BradeVel.BaseClasses.EditDriver.TagData.Control;
-using BradeVel.BaseClasses.EditDriver.Config.Control;
 using BradeVel.Drivers.SAEJ1939;
 using BradeVel.BaseClasses.EditDriver.TagData.Control.DataGridViewElements;
 
 namespace BradeVel.Drivers.SAEJ1939.TagData.Control.DataTypes
 {
+	using Control = System.Windows.Forms.Control;
 	/// <summary>
 	/// Control that provides for the entry of information for an ARRAY data type
 	/// </summary>

@@ -1,8 +1,6 @@
 using System;
 using System.Windows.Forms;
 using BradeVel.BaseClasses.EditDriver;
-using BradeVel.BaseClasses.EditDriver.Config;
-using BradeVel.BaseClasses.EditDriver.Config.Control;
 using BradeVel.BaseClasses.EditDriver.TagData;
 using BradeVel.BaseClasses.EditDriver.TagData.Control.DataTypes;
 using BradeVel.BaseClasses.EditDriver.TagData.Control;
