@@ -15,7 +15,7 @@ namespace BradeVel.BaseClasses.EditDriver.TagData.Control.VirtualMode
 
     /// <summary>
     /// The address picker of a page: lists the tags of the model's tag file and their members,
-    /// filtered by data type; its OK stores the picked address under "dev,address".
+    /// filtered by data type; its OK stores the typed or picked address under "dev,address".
     /// </summary>
     public class TagAddressControl : DriverControl
     {
@@ -49,9 +49,12 @@ namespace BradeVel.BaseClasses.EditDriver.TagData.Control.VirtualMode
         {
             if (bSave)
             {
-                if (txtString.Text.Length == 0)
+                string address = txtString.Text;
+                if (address.Length == 0 && TreeListViewObj.SelectedItems.Count > 0)
+                    address = (string)TreeListViewObj.SelectedItems[0].Tag;
+                if (address.Length == 0)
                     return 0xffff;
-                m_api["dev,address"] = txtString.Text;
+                m_api["dev,address"] = address;
                 return 0;
             }
             TagFileObj = TagManager.FindTagFile(Convert.ToUInt16(m_api["dev,model"]));
