@@ -177,12 +177,11 @@ namespace BradeVel.BaseClasses.EditDriver.TagData.Control
             UpdateTagList();
         }
 
-        /// <summary>Asks for a file, completes its extension and writes the tag file in the driver's format.</summary>
+        /// <summary>Asks for a file, completes its extension and writes the tag file in the driver's format (the only one here).</summary>
         private void Export()
         {
-            _ExportSaveFileDialog.Filter = "Tag file (*" + ImportExportFileInfoBase.COMMON_FILE_EXTENSION + ")|*" + ImportExportFileInfoBase.COMMON_FILE_EXTENSION
-                + "|Driver's format (*" + GetVenderExportFileExtension(null) + ")|*" + GetVenderExportFileExtension(null);
-            _ExportSaveFileDialog.FilterIndex = GetProEXFormatExportFilterIndex;
+            string extension = GetVenderExportFileExtension(null);
+            _ExportSaveFileDialog.Filter = "Driver's format (*" + extension + ")|*" + extension;
             if (_ExportSaveFileDialog.ShowDialog(this) != DialogResult.OK)
                 return;
             ExportFileInfo info = CreateExportFileInfo(_ExportSaveFileDialog.FileName, _ExportSaveFileDialog.FilterIndex);
