@@ -43,7 +43,7 @@ namespace SAEJ1939Example
             Control control = (Control)page;
             using (Form dialog = new Form { Text = group, FormBorderStyle = FormBorderStyle.FixedDialog, StartPosition = FormStartPosition.CenterParent })
             {
-                Button ok = new Button { Text = "OK" }, cancel = new Button { Text = "Cancel", DialogResult = DialogResult.Cancel };
+                Button ok = new OKButton { Text = "OK" }, cancel = new Button { Text = "Cancel", DialogResult = DialogResult.Cancel };
                 dialog.Controls.Add(control);
                 dialog.ClientSize = new Size(Math.Max(control.Width, 180), control.Height + 40);
                 ok.Location = new Point(dialog.ClientSize.Width - 170, control.Height + 8);
@@ -61,6 +61,12 @@ namespace SAEJ1939Example
                 dialog.ShowDialog(owner);
             }
             ShowSummaries();
+        }
+
+        // The host's OK leaves the focus in the page, so that the page checks the text as typed.
+        private class OKButton : Button
+        {
+            public OKButton() { SetStyle(ControlStyles.Selectable, false); }
         }
 
         private static void ShowSummaries()
