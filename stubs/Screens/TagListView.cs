@@ -8,7 +8,8 @@ namespace BradeVel.BaseClasses.EditDriver.TagData.Control.VirtualMode
 {
     public class TAGLISTVIEW_PAGE_INFO
     {
-        public enum KIND { TAG, DATATYPE, SCOPE, Scope = SCOPE, SRC_FILE }
+        // The tag page shows the tags of a scope, so it is also the Scope kind; SCOPE is the page of the scopes themselves.
+        public enum KIND { TAG, Scope = TAG, DATATYPE, SCOPE, SRC_FILE }
     }
 
     public interface ITreeListViewItemComparer : IComparer<ListViewItem>

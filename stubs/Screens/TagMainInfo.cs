@@ -299,7 +299,7 @@ namespace BradeVel.BaseClasses.EditDriver.TagData.Form
             Controls.AddRange(new System.Windows.Forms.Control[] { _pnlControl, _pnlOKCancel });
             AcceptButton = _OKButton;
             CancelButton = _CancelButton;
-            StartPosition = FormStartPosition.CenterParent;
+            StartPosition = FormStartPosition.CenterScreen;
         }
 
         /// <summary>Puts the control in the control panel and fits the dialog round it.</summary>
