@@ -37,11 +37,12 @@ namespace SAEJ1939Example
             IDriverAPIs api = Driver.DriverAPIs(DriverID);
             if (group == "guiworddevice")
                 api["dev,model"] = api["[node],model"] ?? "0";
+            object model = api["[node],model"];
             IDriverControl page = Driver.NewGUI(DriverID, group);
             if (page == null)
                 return;
             Control control = (Control)page;
-            using (Form dialog = new Form { Text = group, FormBorderStyle = FormBorderStyle.FixedDialog, StartPosition = FormStartPosition.CenterParent })
+            using (Form dialog = new Form { Text = group, FormBorderStyle = FormBorderStyle.FixedDialog, StartPosition = FormStartPosition.CenterScreen })
             {
                 Button ok = new OKButton { Text = "OK" }, cancel = new Button { Text = "Cancel", DialogResult = DialogResult.Cancel };
                 dialog.Controls.Add(control);
@@ -60,6 +61,10 @@ namespace SAEJ1939Example
                 page.DoDataExchange(false);
                 dialog.ShowDialog(owner);
             }
+            // A change status (1 new, 2 modified) written in place of the model tells the host that the
+            // node's tag data changed; the node keeps its model.
+            if (api["[node],model"] is int)
+                api["[node],model"] = model;
             ShowSummaries();
         }
 
