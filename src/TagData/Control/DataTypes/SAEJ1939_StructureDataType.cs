@@ -151,6 +151,7 @@ namespace BradeVel.Drivers.SAEJ1939.TagData.Control.DataTypes
             this.ColumnBitOffset,
             this.ColumnConversionEnable});
             resources.ApplyResources(this.dataGridView_memberList, "dataGridView_memberList");
+            this.dataGridView_memberList.ContextMenuStrip = this.contextMenuStrip_memberList;
             this.dataGridView_memberList.Name = "dataGridView_memberList";
             this.dataGridView_memberList.RowHeadersWidthSizeMode = System.Windows.Forms.DataGridViewRowHeadersWidthSizeMode.DisableResizing;
             this.dataGridView_memberList.RowTemplate.Height = 21;
@@ -818,6 +819,8 @@ namespace BradeVel.Drivers.SAEJ1939.TagData.Control.DataTypes
         /// </summary>
         protected void dataGridView_memberList_ChangeRowCount()
         {
+            if (dataGridView_memberList.NewRowIndex < 0)   // Mono's grid drops its new row for a moment while it rebinds
+                return;
             DataGridViewRow newRow = dataGridView_memberList.Rows[dataGridView_memberList.NewRowIndex];
             if (dataGridView_memberList.RowCount <= UInt16.MaxValue)
             {
