@@ -3,6 +3,7 @@
 // plug-in uses (Def.TypeID, TagDataType.TypeID, TagDataType.TYPE, DATA_TYPE).
 namespace BradeVel.BaseClasses.EditDriver.Def
 {
+    [System.ComponentModel.TypeConverter(typeof(BradeVel.BaseClasses.EditDriver.TagData.Control.DataTypes.DataTypeItem.TypeIDConverter))]
     public enum TypeID : uint
     {
         TID_BOOL = 2, Bool = 2,

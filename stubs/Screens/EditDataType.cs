@@ -24,10 +24,10 @@ namespace BradeVel.BaseClasses.EditDriver.TagData.Control
         {
             _DataTypeSelectList = new ComboBox { Name = "_DataTypeSelectList", DropDownStyle = ComboBoxStyle.DropDownList, Location = new System.Drawing.Point(0, 0), Width = 120 };
             _DataTypeName = new TextBox { Name = "_DataTypeName", Location = new System.Drawing.Point(130, 0), Width = 200 };
-            _DataTypePanel = new Panel { Name = "_DataTypePanel", Location = new System.Drawing.Point(0, 30), AutoSize = true };
+            _DataTypePanel = new Panel { Name = "_DataTypePanel", Location = new System.Drawing.Point(0, 30), Size = new System.Drawing.Size(620, 340) };
             _DataTypeSelectList.SelectedIndexChanged += (s, e) => DataTypeSelectListSelectedIndexChanged(s, e);
             Controls.AddRange(new System.Windows.Forms.Control[] { _DataTypeSelectList, _DataTypeName, _DataTypePanel });
-            AutoSize = true;
+            Size = new System.Drawing.Size(620, 370);   // room for the largest kind's control
         }
 
         public TagFile TagFile { get; private set; }
@@ -144,6 +144,7 @@ namespace BradeVel.BaseClasses.EditDriver.TagData.Control.DataTypes
         }
 
         protected virtual void InitializeControls() { }
+
         protected virtual void SetCurrentDataTypeInfo() { }
         protected virtual void SetDefaultDataTypeInfo() { }
         protected virtual void SetControlReadOnly() { Enabled = false; }
@@ -156,7 +157,37 @@ namespace BradeVel.BaseClasses.EditDriver.TagData.Control.DataTypes
             _InformationLabel.Anchor = AnchorStyles.Left | AnchorStyles.Bottom;
         }
 
-        internal void GetAdditionalInfo(ref TagDataType datatype) { GetTagDataTypeAdditionalInfo(ref datatype); }
+        internal void GetAdditionalInfo(ref TagDataType datatype)
+        {
+            foreach (System.Windows.Forms.Control child in Controls)
+            {
+                if (child is DataGridView)
+                    PickedItemsToTypeIDs((DataGridView)child);
+            }
+            GetTagDataTypeAdditionalInfo(ref datatype);
+        }
+
+        /// <summary>
+        /// Mono's grid combo cell keeps the text of the item picked in it; like .NET, the cell is given
+        /// the item's ValueMember, the type code of a DataTypeItem.
+        /// </summary>
+        private static void PickedItemsToTypeIDs(DataGridView grid)
+        {
+            foreach (DataGridViewColumn column in grid.Columns)
+            {
+                IEnumerable<DataTypeItem> items = column is DataGridViewComboBoxColumn ? ((DataGridViewComboBoxColumn)column).DataSource as IEnumerable<DataTypeItem> : null;
+                if (items == null)
+                    continue;
+                foreach (DataGridViewRow row in grid.Rows)
+                {
+                    foreach (DataTypeItem item in items)
+                    {
+                        if (!row.IsNewRow && (row.Cells[column.Index].Value as string == item.TypeName || row.Cells[column.Index].Value == item))
+                            row.Cells[column.Index].Value = item.TypeID;
+                    }
+                }
+            }
+        }
         protected virtual void GetTagDataTypeAdditionalInfo(ref TagDataType datatype) { }
         public virtual void NotifyAddTagDataTypeError(uint errorCode, TagDataType dataType) { }
     }
@@ -251,6 +282,36 @@ namespace BradeVel.BaseClasses.EditDriver.TagData.Control.DataTypes
         {
             TypeID = (TypeID)id;
             TypeName = name;
+            Names[TypeID] = name;
+        }
+
+        private static readonly Dictionary<TypeID, string> Names = new Dictionary<TypeID, string>();
+
+        /// <summary>
+        /// Mono's grid combo cell does not look its items up by ValueMember, so a type code in a cell is
+        /// shown, and a picked name read back, by the names of the items made for the list.
+        /// </summary>
+        public class TypeIDConverter : System.ComponentModel.EnumConverter
+        {
+            public TypeIDConverter() : base(typeof(TypeID)) { }
+
+            public override object ConvertTo(System.ComponentModel.ITypeDescriptorContext context, System.Globalization.CultureInfo culture, object value, Type destinationType)
+            {
+                string name;
+                if (destinationType == typeof(string) && value is TypeID && Names.TryGetValue((TypeID)value, out name))
+                    return name;
+                return base.ConvertTo(context, culture, value, destinationType);
+            }
+
+            public override object ConvertFrom(System.ComponentModel.ITypeDescriptorContext context, System.Globalization.CultureInfo culture, object value)
+            {
+                foreach (KeyValuePair<TypeID, string> pair in Names)
+                {
+                    if (pair.Value == value as string)
+                        return pair.Key;
+                }
+                return base.ConvertFrom(context, culture, value);
+            }
         }
 
         public TypeID TypeID { get; set; }
@@ -290,17 +351,18 @@ namespace BradeVel.BaseClasses.EditDriver.TagData.Control.DataGridViewElements
         }
     }
 
+    /// <summary>Keeps the typed number as its text, as the cells the driver fills by code hold.</summary>
     public class DGVNumericUpDownCell : DataGridViewTextBoxCell
     {
-        public override Type ValueType { get { return typeof(decimal); } }
+        public override Type ValueType { get { return typeof(string); } }
 
         public override object ParseFormattedValue(object formattedValue, DataGridViewCellStyle cellStyle, System.ComponentModel.TypeConverter formattedValueTypeConverter, System.ComponentModel.TypeConverter valueTypeConverter)
         {
             DGVNumericUpDownColumn column = (DGVNumericUpDownColumn)OwningColumn;
             decimal value;
-            if (!decimal.TryParse(Convert.ToString(formattedValue), out value))
-                value = Value is decimal ? (decimal)Value : column.Minimum;
-            return Math.Max(column.Minimum, Math.Min(column.Maximum, decimal.Truncate(value)));
+            if (!decimal.TryParse(Convert.ToString(formattedValue), out value) && !decimal.TryParse(Convert.ToString(Value), out value))
+                value = column.Minimum;
+            return Math.Max(column.Minimum, Math.Min(column.Maximum, decimal.Truncate(value))).ToString();
         }
     }
 }
