@@ -613,7 +613,7 @@ namespace BradeVel.Drivers.SAEJ1939.TagData.Control
                             {
                                 columnArray[9] = SPNLength.ToString() + " bits";
                             }
-                            columnArray[10] = memberTag.TypeName;
+                            columnArray[10] = memberTag.TypeName.StartsWith("STRING(") ? "STRING" : memberTag.TypeName;   // the importer sizes STRING(n) from the SPN length
                             uint offset = SAEJ1939_TAG_Def.GetOffset(memberTag);
                             columnArray[11] = ((offset >> 3) + 1).ToString() + "." + ((offset & 7) + 1).ToString();    //Position of SPN in PGN(Start byte.Start bit).Since the return value is 0-base, its type is adjusted to 1-base.
                             string spn_key = PGN.ToString() + '.' + ((BaseNameTagData)memberTag).Name;
