@@ -7,22 +7,24 @@ namespace BradeVel.Drivers.SAEJ1939.Tests
     /// <summary>Answers the modal dialog that an action opens, as a user would, so that the action returns.</summary>
     internal static class Dialogs
     {
-        /// <summary>Runs the action, hands the first other form it opens to answer, and closes that form if still open.</summary>
-        public static void Answer(Action action, Action<Form> answer)
+        /// <summary>Runs the action and hands each other form it opens, in turn, to the next answer; a form left open is closed.</summary>
+        public static void Answer(Action action, params Action<Form>[] answers)
         {
             Form[] before = new Form[Application.OpenForms.Count];
             ((System.Collections.ICollection)Application.OpenForms).CopyTo(before, 0);
+            int next = 0;
             Timer timer = new Timer { Interval = 50 };
             timer.Tick += delegate
             {
                 foreach (Form form in Application.OpenForms)
                 {
-                    if (Array.IndexOf(before, form) < 0 && form.Visible)
+                    if (Array.IndexOf(before, form) < 0 && form.Visible && next < answers.Length)
                     {
                         timer.Stop();
-                        answer(form);
+                        answers[next++](form);
                         if (form.Visible)
                             form.Close();
+                        timer.Start();
                         return;
                     }
                 }
