@@ -56,7 +56,7 @@ namespace BradeVel.Drivers.SAEJ1939.Tests
         }
 
         [Fact]
-        public void PredefinedPgnFillsTheStructureAndADuplicateSpnIsRefused()
+        public void PredefinedPgnFillsTheStructureAndADuplicateSpnIsMarkedOnItsRow()
         {
             using (SAEJ1939_EditDataTypeForm form = NewCcvsForm())
             {
@@ -68,7 +68,9 @@ namespace BradeVel.Drivers.SAEJ1939.Tests
                 Assert.Equal("595", members.Rows[1].Cells[0].Value.ToString());
 
                 members.Rows[1].Cells[0].Value = "84";
+                Application.DoEvents();   // the rows are on the screen, as when a user clicks OK
                 Assert.Equal("A member name of \"CCVS\" is used twice.", MessageOf(() => Find<Button>(form, "_OKButton").PerformClick()));
+                Assert.NotEmpty(members.Rows[0].ErrorText);   // the first row of the name used twice
                 Assert.Equal(0u, _File.GetDataTypeNo("CCVS"));
 
                 members.Rows[1].Cells[0].Value = "595";
@@ -78,6 +80,13 @@ namespace BradeVel.Drivers.SAEJ1939.Tests
             Assert.Equal(65265u, ccvs.Info >> 14);
             Assert.Equal(3, ccvs.MemberList.Count);   // ARRAY, 84 and 595
             Assert.Equal("BYTE[0..7]", ((TagInfo)ccvs.MemberList[0]).TypeName);
+            using (SAEJ1939_EditDataTypeForm edit = new SAEJ1939_EditDataTypeForm())
+            {
+                edit.Initialize(_File, ccvs);
+                DataGridView members = Find<DataGridView>(edit, "dataGridView_memberList");
+                Assert.Equal("595", members.Rows[1].Cells[0].Value);
+                Assert.Equal(8, Find<NumericUpDown>(edit, "udLength").Value);
+            }
         }
 
         [Fact]
