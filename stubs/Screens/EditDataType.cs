@@ -222,7 +222,8 @@ namespace BradeVel.BaseClasses.EditDriver.TagData.Control.DataTypes
             dgvArrayScale = new DataGridView { Name = "dgvArrayScale", Location = new System.Drawing.Point(0, 30), Size = new System.Drawing.Size(300, 120) };
             dgvArrayScale.Columns.Add(new DGVNumericUpDownColumn { HeaderText = "Start", Minimum = int.MinValue, Maximum = int.MaxValue });
             dgvArrayScale.Columns.Add(new DGVNumericUpDownColumn { HeaderText = "End", Minimum = int.MinValue, Maximum = int.MaxValue });
-            dgvArrayScale.UserAddedRow += delegate { dgvArrayScale.AllowUserToAddRows = dgvArrayScale.Rows.Count <= MaxDimension; };
+            // After the grid has moved on from the added row, so that its new row can go.
+            dgvArrayScale.UserAddedRow += delegate { BeginInvoke((MethodInvoker)delegate { dgvArrayScale.AllowUserToAddRows = dgvArrayScale.Rows.Count <= MaxDimension; }); };
             dgvArrayScale.UserDeletedRow += delegate { dgvArrayScale.AllowUserToAddRows = true; };
             Controls.AddRange(new System.Windows.Forms.Control[] { _BaseType, dgvArrayScale });
             MaxDimension = int.MaxValue;
