@@ -229,7 +229,6 @@ namespace BradeVel.Drivers.SAEJ1939.TagData.Control.DataTypes
             // 
             resources.ApplyResources(this.cbConversion, "cbConversion");
             this.cbConversion.Name = "cbConversion";
-            this.cbConversion.CheckedChanged += new System.EventHandler(this.cbConversion_CheckedChanged);
             this.cbConversion.UseVisualStyleBackColor = true;
             this.cbConversion.CheckedChanged += new System.EventHandler(this.cbConversion_CheckedChanged);
             // 
@@ -268,13 +267,11 @@ namespace BradeVel.Drivers.SAEJ1939.TagData.Control.DataTypes
             resources.ApplyResources(this.tbScaling, "tbScaling");
             this.tbScaling.Name = "tbScaling";
             this.tbScaling.Leave += new System.EventHandler(this.tbScaling_TextChanged);
-            this.tbScaling.Leave += new System.EventHandler(this.tbScaling_TextChanged);
             // 
             // tbOffset
             // 
             resources.ApplyResources(this.tbOffset, "tbOffset");
             this.tbOffset.Name = "tbOffset";
-            this.tbOffset.Leave += new System.EventHandler(this.tbOffset_TextChanged);
             this.tbOffset.Leave += new System.EventHandler(this.tbOffset_TextChanged);
             // 
             // tbMinimum
@@ -282,13 +279,11 @@ namespace BradeVel.Drivers.SAEJ1939.TagData.Control.DataTypes
             resources.ApplyResources(this.tbMinimum, "tbMinimum");
             this.tbMinimum.Name = "tbMinimum";
             this.tbMinimum.Leave += new System.EventHandler(this.tbMinimum_TextChanged);
-            this.tbMinimum.Leave += new System.EventHandler(this.tbMinimum_TextChanged);
             // 
             // tbMaximum
             // 
             resources.ApplyResources(this.tbMaximum, "tbMaximum");
             this.tbMaximum.Name = "tbMaximum";
-            this.tbMaximum.Leave += new System.EventHandler(this.tbMaximum_TextChanged);
             this.tbMaximum.Leave += new System.EventHandler(this.tbMaximum_TextChanged);
             // 
             // btCancel
@@ -302,7 +297,6 @@ namespace BradeVel.Drivers.SAEJ1939.TagData.Control.DataTypes
             this.btOK.DialogResult = System.Windows.Forms.DialogResult.Cancel;
             resources.ApplyResources(this.btOK, "btOK");
             this.btOK.Name = "btOK";
-            this.btOK.Click += new System.EventHandler(this.btOK_Click);
             this.btOK.Click += new System.EventHandler(this.btOK_Click);
             // 
             // cbRawDataType
@@ -321,7 +315,6 @@ namespace BradeVel.Drivers.SAEJ1939.TagData.Control.DataTypes
             resources.GetString("cbRawDataType.Items8"),
             resources.GetString("cbRawDataType.Items9")});
             this.cbRawDataType.Name = "cbRawDataType";
-            this.cbRawDataType.SelectedIndexChanged += new System.EventHandler(this.cbRawDataType_SelectedIndexChanged);
             this.cbRawDataType.SelectedIndexChanged += new System.EventHandler(this.cbRawDataType_SelectedIndexChanged);
             // 
             // cbScaledType
