@@ -173,21 +173,19 @@ namespace BradeVel.BaseClasses.EditDriver.TagData.Control.DataTypes
         /// </summary>
         private static void PickedItemsToTypeIDs(DataGridView grid)
         {
+            System.ComponentModel.TypeConverter names = System.ComponentModel.TypeDescriptor.GetConverter(typeof(TypeID));
             foreach (DataGridViewColumn column in grid.Columns)
             {
-                IEnumerable<DataTypeItem> items = column is DataGridViewComboBoxColumn ? ((DataGridViewComboBoxColumn)column).DataSource as IEnumerable<DataTypeItem> : null;
-                if (items == null)
+                if (!(column is DataGridViewComboBoxColumn && ((DataGridViewComboBoxColumn)column).DataSource is IEnumerable<DataTypeItem>))
                     continue;
                 foreach (DataGridViewRow row in grid.Rows)
                 {
-                    foreach (DataTypeItem item in items)
-                    {
-                        if (!row.IsNewRow && (row.Cells[column.Index].Value as string == item.TypeName || row.Cells[column.Index].Value == item))
-                            row.Cells[column.Index].Value = item.TypeID;
-                    }
+                    if (!row.IsNewRow && row.Cells[column.Index].Value is string)
+                        row.Cells[column.Index].Value = names.ConvertFrom(row.Cells[column.Index].Value);
                 }
             }
         }
+
         protected virtual void GetTagDataTypeAdditionalInfo(ref TagDataType datatype) { }
         public virtual void NotifyAddTagDataTypeError(uint errorCode, TagDataType dataType) { }
     }
