@@ -290,8 +290,6 @@ namespace BradeVel.Drivers.SAEJ1939
         _InitModel = InitModel;
         this._SelectTagControl.InitModel = InitModel;
       }
-      
-      base.SetDefaultValue(true);      
     }
   }
 }
