@@ -103,6 +103,7 @@ namespace BradeVel.Drivers.SAEJ1939.Tests
                     Assert.Equal("595", Find<TextBox>(dialog, "tbSPN").Text);
                     Assert.Equal("Cruise Control Active", Find<TextBox>(dialog, "tbDescription").Text);
                     SAEJ1939_ConversionSettings settings = (SAEJ1939_ConversionSettings)dialog;
+                    Assert.False(Find<TextBox>(dialog, "tbOffset").Enabled);   // conversion off
                     Find<CheckBox>(dialog, "cbConversion").Checked = true;
                     Find<TextBox>(dialog, "tbOffset").Text = "abc";
                     Assert.False(settings.UpdateConversionInfo());
@@ -111,6 +112,10 @@ namespace BradeVel.Drivers.SAEJ1939.Tests
                     Find<TextBox>(dialog, "tbOffset").Text = "-100";
                     Assert.True(settings.UpdateConversionInfo());
                     Assert.Equal("INT", Find<ComboBox>(dialog, "cbScaledType").Text);
+                    Find<TextBox>(dialog, "tbMaximum").Text = "abc";
+                    Find<Button>(dialog, "btOK").PerformClick();
+                    Assert.Equal(DialogResult.None, dialog.DialogResult);   // stays open for the correction
+                    Find<TextBox>(dialog, "tbMaximum").Text = "3";
                     Find<Button>(dialog, "btOK").PerformClick();
                 });
                 ConversionInfo kept = (ConversionInfo)_File._ConversionData["65265.595"];
@@ -127,5 +132,6 @@ namespace BradeVel.Drivers.SAEJ1939.Tests
                 Assert.Equal(2, ((ConversionInfo)_File._ConversionData["65265.595"]).ScalingB);
             }
         }
+
     }
 }

@@ -111,9 +111,10 @@ namespace BradeVel.Drivers.SAEJ1939.TagData.Control.DataTypes
             _strRangeMin = tbMinimum.Text;
             _strRangeMax = tbMaximum.Text;
 
-            // CheckedChanged fires only when Checked actually changes, so the field enabling runs
-            // only if the stored flag differs from the checkbox's current state.
+            // CheckedChanged fires only when Checked actually changes, so the field enabling is also
+            // run here for a flag that leaves the checkbox unchanged.
             cbConversion.Checked = _ConInfo.Enabled;
+            cbConversion_CheckedChanged(cbConversion, EventArgs.Empty);
             DataTypeToComboRawDataType();
             // The scaled type is stored as the plain combo index, so ConversionInfo.ScaledDataType
             // values must follow the order of the cbScaledType items.
@@ -294,7 +295,7 @@ namespace BradeVel.Drivers.SAEJ1939.TagData.Control.DataTypes
             // 
             // btOK
             // 
-            this.btOK.DialogResult = System.Windows.Forms.DialogResult.Cancel;
+            this.btOK.DialogResult = System.Windows.Forms.DialogResult.None;
             resources.ApplyResources(this.btOK, "btOK");
             this.btOK.Name = "btOK";
             this.btOK.Click += new System.EventHandler(this.btOK_Click);
