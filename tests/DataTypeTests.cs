@@ -133,5 +133,27 @@ namespace BradeVel.Drivers.SAEJ1939.Tests
             }
         }
 
+        [Fact]
+        public void AMemberOfATypeAloneIsRefusedForItsNameAndOnceNamedTakesTheColumnMinima()
+        {
+            using (SAEJ1939_EditDataTypeForm form = NewCcvsForm())
+            {
+                DataGridView members = Find<DataGridView>(form, "dataGridView_memberList");
+                SAEJ1939_StructureDataType pgn = (SAEJ1939_StructureDataType)members.Parent;
+                MethodInfo click = typeof(SAEJ1939_StructureDataType).GetMethod("dataGridView_memberList_CellContentClick", BindingFlags.Instance | BindingFlags.NonPublic);
+                int row = members.Rows.Add();
+                members.Rows[row].Cells[1].Value = members.Rows[0].Cells[1].Value;   // WORD picked, nothing else
+
+                Assert.Null(MessageOf(() => click.Invoke(pgn, new object[] { members, new DataGridViewCellEventArgs(6, row) })));   // no SPN, no settings
+                Assert.Equal(TagDef.GetErrorString(29, "CCVS"), MessageOf(() => Find<Button>(form, "_OKButton").PerformClick()));
+
+                members.Rows[row].Cells[0].Value = "1000";
+                Find<Button>(form, "_OKButton").PerformClick();
+            }
+            TagInfo member = (TagInfo)_File.GetDataType("CCVS").MemberList[3];
+            Assert.Equal("1000", member.Name);
+            Assert.Equal(1, SAEJ1939_TAG_Def.GetSPNLength(member));
+            Assert.Equal(0u, SAEJ1939_TAG_Def.GetOffset(member));
+        }
     }
 }

@@ -716,7 +716,7 @@ namespace BradeVel.Drivers.SAEJ1939.TagData.Control.DataTypes
                     if (row.IsNewRow || row.Cells[(int)ColumnIndex.DataType].Value == null) continue;
 
                     tinfo = TagFile.NewTagInfoHelper();
-                    tinfo.Name = row.Cells[(int)ColumnIndex.MemberName].Value.ToString();
+                    tinfo.Name = Convert.ToString(row.Cells[(int)ColumnIndex.MemberName].Value);
                     tinfo.Type = (uint)row.Cells[(int)ColumnIndex.DataType].Value;
                     if (row.Cells[(int)ColumnIndex.DataType].FormattedValue is string)
                         tinfo.TypeName = row.Cells[(int)ColumnIndex.DataType].FormattedValue as string;
@@ -725,9 +725,10 @@ namespace BradeVel.Drivers.SAEJ1939.TagData.Control.DataTypes
                         tinfo.Comment = row.Cells[(int)ColumnIndex.Description].Value as string;
                         tinfo.SetCommentFlag();
                     }
-                    SAEJ1939_TAG_Def.SetSPNLength(tinfo, UInt16.Parse(row.Cells[(int)ColumnIndex.Length].Value.ToString()));
-                    uint byteOffset = uint.Parse(row.Cells[(int)ColumnIndex.ByteOffset].Value.ToString());
-                    uint bitOffset = uint.Parse(row.Cells[(int)ColumnIndex.BitOffset].Value.ToString());
+                    // An empty number cell counts as its column's minimum, as the cell reads an empty entry.
+                    SAEJ1939_TAG_Def.SetSPNLength(tinfo, UInt16.Parse((row.Cells[(int)ColumnIndex.Length].Value ?? ColumnLength.Minimum).ToString()));
+                    uint byteOffset = uint.Parse((row.Cells[(int)ColumnIndex.ByteOffset].Value ?? ColumnByteOffset.Minimum).ToString());
+                    uint bitOffset = uint.Parse((row.Cells[(int)ColumnIndex.BitOffset].Value ?? ColumnBitOffset.Minimum).ToString());
                     SAEJ1939_TAG_Def.SetOffset(tinfo, (byteOffset << 3) + (bitOffset & 0x07));
 
                     if (row.Cells[(int)ColumnIndex.ConversionEnable].Value is bool)
@@ -977,6 +978,8 @@ namespace BradeVel.Drivers.SAEJ1939.TagData.Control.DataTypes
                     if (rawDataTypeStr.Length >= 6 && rawDataTypeStr.Substring(0, 6) == "STRING") // *** 怕不確定會不會有問題先把STRING拿掉吧 ***
                         return;
 
+                    if (dataGridView_memberList.Rows[e.RowIndex].Cells[0].Value == null) // no SPN to keep the conversion under
+                        return;
                     string SPN = dataGridView_memberList.Rows[e.RowIndex].Cells[0].Value.ToString(); //SPN
                     string key = udPGN.Value.ToString() + '.' + SPN;
 
