@@ -88,6 +88,13 @@ namespace BradeVel.Drivers.SAEJ1939.Tests
         }
 
         [Fact]
+        public void AnSpnLengthWithADoubleSpaceIsReadInItsUnit()
+        {
+            Analyze(Write("space.csv", Header, TwoPgns[1].Replace("2 bits", "2  bits")), form => Import(form, "Overwrite all"));
+            Assert.Equal(2, SAEJ1939_TAG_Def.GetSPNLength((TagInfo)_File.GetDataType("DM1").MemberList[1]));
+        }
+
+        [Fact]
         public void AnExistingTypeIsKeptOnSkipAndReplacedOnOverwrite()
         {
             string path = Write("twopgns.csv", TwoPgns);

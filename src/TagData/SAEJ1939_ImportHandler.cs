@@ -224,12 +224,12 @@ namespace BradeVel.Drivers.SAEJ1939.TagData {
 			bBitType = false;
 			SPNLength = 1;
 
-			String[] strArr = strSPNLength.Split(' ');
+			String[] strArr = strSPNLength.Split(new char[] {' '}, StringSplitOptions.RemoveEmptyEntries);
 			if(strArr.Length < 2) return false;
 
 			try { SPNLength = ushort.Parse(strArr[0]); }
 			catch { return false; }
-			if(strArr[1].Substring(0,3) == "bit") bBitType = true;
+			if(strArr[1].StartsWith("bit")) bBitType = true;
 			
 			return true;
 		}
@@ -348,7 +348,7 @@ namespace BradeVel.Drivers.SAEJ1939.TagData {
 						this._ImportDataTypeList[TaginfoMember.TypeName] = tempTypeArray;
 						PGNTypeList.Add(tempTypeArray);
 
-						this._importLog.AddLogWithResource(ImportLog.DataKind.DataType, LogList.LogKind.Success, PGNDataType.Name, "XML_INFO_ANALYZE_SUCCESS");
+						this._importLog.AddLogWithResource(ImportLog.DataKind.DataType, LogList.LogKind.Success, tempTypeArray.Name, "XML_INFO_ANALYZE_SUCCESS");
 						++this._importLog[ImportLog.DataKind.DataType].SuccessCount;
 					}
 
@@ -405,7 +405,7 @@ namespace BradeVel.Drivers.SAEJ1939.TagData {
 											this._ImportDataTypeList[StringDataType.Name] = StringDataType;
 											PGNTypeList.Add(StringDataType);
 
-											this._importLog.AddLogWithResource(ImportLog.DataKind.DataType, LogList.LogKind.Success, PGNDataType.Name, "XML_INFO_ANALYZE_SUCCESS");
+											this._importLog.AddLogWithResource(ImportLog.DataKind.DataType, LogList.LogKind.Success, StringDataType.Name, "XML_INFO_ANALYZE_SUCCESS");
 											this._importLog[ImportLog.DataKind.DataType].SuccessCount += 1;
 										}
 									}
