@@ -87,10 +87,8 @@ namespace BradeVel.Drivers.SAEJ1939.TagData.Control.DataTypes
         /// Build a control for entering info for string data type
         /// </summary>
         /// <param name="parent"></param>
-        public SAEJ1939_StringDataTypeControl(EditDataTypeControl parent) : base(parent)
+        public SAEJ1939_StringDataTypeControl(EditDataTypeControl parent) : this((SAEJ1939_EditDataTypeControl)parent)
         {
-            // This call is required by the Windows.Forms Designer.
-            InitializeComponent();
         }
         /// <summary>
         /// setting default value for string datatype
