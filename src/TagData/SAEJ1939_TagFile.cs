@@ -237,7 +237,7 @@ namespace BradeVel.Drivers.SAEJ1939.TagData
                         continue;
                     }
 
-                    Finded = true;
+                    Finded = false;
                     foreach (BaseTagData.TagDataType tdt in DataTypeList)
                     {
                         if (tdt.Name.CompareTo(ti.TypeName) == 0)
