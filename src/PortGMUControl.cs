@@ -310,6 +310,7 @@ namespace BradeVel.Drivers.SAEJ1939
         this.tbName.Text = dlg.tbName.Text;
         this.CheckValidName();
       }
+      dlg.Dispose();
     }
 
     private void tbName_Leave(object sender, System.EventArgs e)

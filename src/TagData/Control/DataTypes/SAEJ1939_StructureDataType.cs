@@ -530,6 +530,7 @@ namespace BradeVel.Drivers.SAEJ1939.TagData.Control.DataTypes
                 size = gfx.MeasureString(text, ctrl.DataGridView.Font);
                 iWidth = iWidth < size.Width ? (int)size.Width : iWidth;
             }
+            gfx.Dispose();
             ctrl.DropDownWidth = iWidth;
         }
 
@@ -1022,6 +1023,7 @@ namespace BradeVel.Drivers.SAEJ1939.TagData.Control.DataTypes
                     {
                         SAEJ1939TagFile._ConversionData[key] = oldCi; // reset conversion value if cancelled
                     }
+                    frmDialog.Dispose();
                 }
             }
         }
