@@ -489,14 +489,14 @@ namespace BradeVel.Drivers.SAEJ1939.TagData.Control
 				info.SetCommentFlag();
 				foreach (TagInfo member in PGNType.MemberList)
 				{
-					if (member.Type == 27)	//is SPN
+					if (member.Type == (UInt32)TagDataType.TypeID.STRING)	//is SPN
 					{ 
 						UInt16 SPNLength = (UInt16)(SAEJ1939_TAG_Def.GetSPNLength(member) / 8);
 						member.TypeName = "STRING(" + SPNLength.ToString() + ")";
 						if (_TagFile.GetDataTypeNo(member.TypeName) == 0)
 						{						
 							TagDataType subType = _TagFile.NewTagDataTypeHelper();
-							subType.Type = 27;	//STRING(SPN Length)							
+							subType.Type = (UInt32)TagDataType.TypeID.STRING;	//STRING(SPN Length)							
 							subType.Name = member.TypeName ;
 							subType.DataSize = (UInt32)(SPNLength * 8);		//byte=>8bit
 							_TagFile.AddTagDataType(subType, _TagFile.GetAddressInfoList(subType), true);

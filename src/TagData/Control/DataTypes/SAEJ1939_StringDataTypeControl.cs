@@ -28,7 +28,7 @@ namespace BradeVel.Drivers.SAEJ1939.TagData.Control.DataTypes
         public SAEJ1939_StringDataTypeControl(SAEJ1939_EditDataTypeControl parent)
             : base(parent)
         {
-            _MyTypeID = 27;
+            _MyTypeID = (uint)TagDataType.TypeID.STRING;
             InitializeComponent();
             _Length.Minimum = 1;
             _Length.Maximum = TagFile.NewTagDataTypeHelper().GetMaxDataSize4String() / 8;

@@ -489,7 +489,7 @@ namespace BradeVel.Drivers.SAEJ1939.TagData.Control.DataTypes
                 //If encouter itself, stop adding and skip
                 if ((isFindCurrentType == false) && (OldDataType != null) && (OldDataType.Name == tp.Name))
                     isFindCurrentType = true;
-                else if (tp.Type == 27u)
+                else if (tp.Type == (uint)TagDataType.TypeID.STRING)
                     customizedDataType.Add(new DataTypeItem((TagDataType.TypeID)TagFile.GetDataTypeNo(tp.Name), tp.Name));
 
             }

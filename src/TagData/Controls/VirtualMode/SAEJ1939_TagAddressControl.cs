@@ -160,12 +160,12 @@ namespace BradeVel.Drivers.SAEJ1939.TagData.Controls.VirtualMode
       if (TagFileObj == null)
         return;
       // The array has one slot per data type, and a name is stored only at its own index when the
-      // type is named and its type code is 38; the sorted array is then handed to the combo box.
+      // type is named and a structure; the sorted array is then handed to the combo box.
       string[] item = new string[TagFileObj.DataTypes.Count];
       for (int i = 0; i < TagFileObj.DataTypes.Count; i++)
       {
         TagDataType tag = (TagDataType)TagFileObj.DataTypes[i];
-        if (tag.Name.Length != 0 && tag.Type == 38)
+        if (tag.Name.Length != 0 && tag.Type == (uint)TagDataType.TypeID.STRUCTURE)
         {
           item[i] = tag.Name;
         }
