@@ -483,8 +483,8 @@ namespace BradeVel.Drivers.SAEJ1939.TagData
                 }
             }
 
-            int TX_SPNDataSize = TXCount * 16 + TX_SPNCount * EXTRATAGDATA_SPN_LEN;
-            int RX_SPNDataSize = RXCount * 16 + RX_SPNCount * EXTRATAGDATA_SPN_LEN;
+            int TX_SPNDataSize = TXCount * EXTRATAGDATA_PGN_LEN + TX_SPNCount * EXTRATAGDATA_SPN_LEN;
+            int RX_SPNDataSize = RXCount * EXTRATAGDATA_PGN_LEN + RX_SPNCount * EXTRATAGDATA_SPN_LEN;
 
             if ((TX_SPNDataSize + RX_SPNDataSize) > (int.MaxValue))
             {
