@@ -425,13 +425,13 @@ namespace BradeVel.Drivers.SAEJ1939.TagData
             }
 
             //Add Pre-Defined Tag
-            BaseTagData.TagInfo DummyType = NewTagInfoHelper();
-            DummyType.Name = "999_0";
-            DummyType.TypeName = "INTERNAL_REG";
-            DummyType.Type = GetDataTypeNo(DummyType.TypeName);
-            DummyType.Comment = "Internal Register Area";
-            DummyType.SetCommentFlag();
-            AddTagInfo(DummyType, true);
+            BaseTagData.TagInfo PreDefinedTag = NewTagInfoHelper();
+            PreDefinedTag.Name = "999_0";
+            PreDefinedTag.TypeName = "INTERNAL_REG";
+            PreDefinedTag.Type = GetDataTypeNo(PreDefinedTag.TypeName);
+            PreDefinedTag.Comment = "Internal Register Area";
+            PreDefinedTag.SetCommentFlag();
+            AddTagInfo(PreDefinedTag, true);
         }
 
         #endregion
