@@ -144,7 +144,6 @@ namespace BradeVel.BaseClasses.EditDriver.TagData.Control.DataTypes
         }
 
         protected virtual void InitializeControls() { }
-
         protected virtual void SetCurrentDataTypeInfo() { }
         protected virtual void SetDefaultDataTypeInfo() { }
         protected virtual void SetControlReadOnly() { Enabled = false; }
